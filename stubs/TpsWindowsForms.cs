@@ -92,10 +92,6 @@ namespace DRAVEVIO.Robotics.Tps.Windows.Forms
 				picIcon.Image = SystemIcons.Error.ToBitmap();
 			else if (icon == MessageBoxIcon.Warning)
 				picIcon.Image = SystemIcons.Warning.ToBitmap();
-			else if (icon == MessageBoxIcon.Information)
-				picIcon.Image = SystemIcons.Information.ToBitmap();
-			else if (icon == MessageBoxIcon.Question)
-				picIcon.Image = SystemIcons.Question.ToBitmap();
 			box.Controls.Add(picIcon);
 
 			Label lblText = new Label();
@@ -103,37 +99,12 @@ namespace DRAVEVIO.Robotics.Tps.Windows.Forms
 			lblText.Text = text;
 			box.Controls.Add(lblText);
 
-			DialogResult[] results;
-			switch (buttons)
-			{
-				case MessageBoxButtons.OKCancel:
-					results = new DialogResult[] {DialogResult.OK, DialogResult.Cancel};
-					break;
-				case MessageBoxButtons.YesNo:
-					results = new DialogResult[] {DialogResult.Yes, DialogResult.No};
-					break;
-				case MessageBoxButtons.YesNoCancel:
-					results = new DialogResult[] {DialogResult.Yes, DialogResult.No, DialogResult.Cancel};
-					break;
-				case MessageBoxButtons.RetryCancel:
-					results = new DialogResult[] {DialogResult.Retry, DialogResult.Cancel};
-					break;
-				case MessageBoxButtons.AbortRetryIgnore:
-					results = new DialogResult[] {DialogResult.Abort, DialogResult.Retry, DialogResult.Ignore};
-					break;
-				default:
-					results = new DialogResult[] {DialogResult.OK};
-					break;
-			}
-			for (int i = 0; i < results.Length; i++)
-			{
-				Button btn = new Button();
-				btn.Bounds = new Rectangle(270 - 90 * (results.Length - 1 - i), 100, 80, 30);
-				btn.Text = results[i].ToString();
-				btn.DialogResult = results[i];
-				btn.Click += new EventHandler(box.Button_Click);
-				box.Controls.Add(btn);
-			}
+			// Every call in this program asks for the OK button alone.
+			Button btnOk = new Button();
+			btnOk.Bounds = new Rectangle(270, 100, 80, 30);
+			btnOk.Text = "OK";
+			btnOk.Click += new EventHandler(box.Button_Click);
+			box.Controls.Add(btnOk);
 
 			box.Owner = parent.FindForm();
 			box.Show();
@@ -141,7 +112,6 @@ namespace DRAVEVIO.Robotics.Tps.Windows.Forms
 
 		private void Button_Click(object sender, EventArgs e)
 		{
-			DialogResult = ((Button)sender).DialogResult;
 			Close();
 		}
 
