@@ -17,7 +17,7 @@ namespace DRAVEVIO.Robotics.Processes.PickMaster
 		/// </summary>
 		private Signal _groupSignal;
 		private Hashtable _htActivators = new Hashtable();
-		private PmCollection<PmToolConfig> _pmToolConfigs = new PmCollection<PmToolConfig>(delegate(PmToolConfig ptc) { return ptc.Name; });
+		private PmCollection<PmToolConfig> _pmToolConfigs = new PmCollection<PmToolConfig>();
 
 		/// <summary>
 		/// Raised with the tool as sender when its group output changes.
@@ -107,10 +107,10 @@ namespace DRAVEVIO.Robotics.Processes.PickMaster
 	/// <summary>
 	/// A configuration of the tool: the zones in use.
 	/// </summary>
-	public class PmToolConfig
+	public class PmToolConfig : IPmNamed
 	{
 		private string _strName;
-		private PmCollection<PmZone> _pmZones = new PmCollection<PmZone>(delegate(PmZone pmz) { return pmz.Name; });
+		private PmCollection<PmZone> _pmZones = new PmCollection<PmZone>();
 
 		public PmToolConfig(XmlElement xmlConfig, Hashtable activators)
 		{
@@ -133,12 +133,12 @@ namespace DRAVEVIO.Robotics.Processes.PickMaster
 	/// <summary>
 	/// A zone of the tool: the activators that work together.
 	/// </summary>
-	public class PmZone
+	public class PmZone : IPmNamed
 	{
 		private string _strName;
 		private string _strType;
 		private int _iState = 99;
-		private PmCollection<PmActivator> _pmActivators = new PmCollection<PmActivator>(delegate(PmActivator pma) { return pma.Name; });
+		private PmCollection<PmActivator> _pmActivators = new PmCollection<PmActivator>();
 
 		/// <summary>
 		/// The zone's activators are the tool's, named by the zone's Activator children.
@@ -199,7 +199,7 @@ namespace DRAVEVIO.Robotics.Processes.PickMaster
 	/// set is active, clear is deactive) or three (an activate bit and a deactivate bit: neither
 	/// set is idle). States are 0 active, 1 deactive and 2 idle.
 	/// </summary>
-	public class PmActivator
+	public class PmActivator : IPmNamed
 	{
 		private string _strName;
 		private string _strType;

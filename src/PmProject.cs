@@ -15,9 +15,9 @@ namespace DRAVEVIO.Robotics.Processes.PickMaster
 		private Controller _controller;
 		private string _strName;
 		private string _strCurrentVersion = string.Empty;
-		private PmCollection<PmWorkarea> _pmWorkareas = new PmCollection<PmWorkarea>(delegate(PmWorkarea pmwork) { return pmwork.Name; });
-		private PmCollection<PmGripper> _pmGrippers = new PmCollection<PmGripper>(delegate(PmGripper pmgrip) { return pmgrip.GripperName; });
-		private PmCollection<PmController> _pmControllers = new PmCollection<PmController>(delegate(PmController pmcon) { return pmcon.Name; });
+		private PmCollection<PmWorkarea> _pmWorkareas = new PmCollection<PmWorkarea>();
+		private PmCollection<PmGripper> _pmGrippers = new PmCollection<PmGripper>();
+		private PmCollection<PmController> _pmControllers = new PmCollection<PmController>();
 
 		public PmProject(string fileName, Controller controller)
 		{
@@ -76,17 +76,19 @@ namespace DRAVEVIO.Robotics.Processes.PickMaster
 	}
 
 	/// <summary>
+	/// An item of the project that has a name.
+	/// </summary>
+	public interface IPmNamed
+	{
+		string Name { get; }
+	}
+
+	/// <summary>
 	/// An ordered list of project items, read by index or by name.
 	/// </summary>
-	public class PmCollection<T> : IEnumerable
+	public class PmCollection<T> : IEnumerable where T : IPmNamed
 	{
 		private List<T> _alItems = new List<T>();
-		private Converter<T, string> _getName;
-
-		public PmCollection(Converter<T, string> getName)
-		{
-			_getName = getName;
-		}
 
 		public int Count
 		{
@@ -109,7 +111,7 @@ namespace DRAVEVIO.Robotics.Processes.PickMaster
 		/// </summary>
 		public T Item(string name)
 		{
-			return _alItems.Find(delegate(T item) { return _getName(item) == name; });
+			return _alItems.Find(delegate(T item) { return item.Name == name; });
 		}
 
 		public void Add(T item)

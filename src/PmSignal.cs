@@ -7,7 +7,7 @@ namespace DRAVEVIO.Robotics.Processes.PickMaster
 	/// <summary>
 	/// A process signal, found on the controller by its name.
 	/// </summary>
-	public class PmSignal
+	public class PmSignal : IPmNamed
 	{
 		private string _strName;
 		/// <summary>
@@ -28,7 +28,7 @@ namespace DRAVEVIO.Robotics.Processes.PickMaster
 		/// </summary>
 		public static PmCollection<PmSignal> ReadSignals(XmlElement xmlUnit, Controller controller)
 		{
-			PmCollection<PmSignal> pmSignals = new PmCollection<PmSignal>(delegate(PmSignal pmsignal) { return pmsignal.Name; });
+			PmCollection<PmSignal> pmSignals = new PmCollection<PmSignal>();
 			foreach (XmlElement xmlSignal in xmlUnit.SelectNodes("Signal"))
 				pmSignals.Add(new PmSignal(xmlSignal.GetAttribute("Name"), controller));
 			return pmSignals;

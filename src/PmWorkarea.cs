@@ -7,7 +7,7 @@ namespace DRAVEVIO.Robotics.Processes.PickMaster
 	/// <summary>
 	/// A unit of the project with a name and its signals on the controller.
 	/// </summary>
-	public class PmUnit
+	public class PmUnit : IPmNamed
 	{
 		private string _strName;
 		private PmCollection<PmSignal> _pmSignals;
