@@ -159,6 +159,8 @@ namespace DRAVEVIO.Robotics.Processes.PickMaster
 						_lblMax = null;
 					}
 				}
+
+				base.Dispose(disposing);
 			}
 		}
 	}

@@ -416,9 +416,10 @@ namespace DRAVEVIO.Robotics.Processes.PickMaster
 		#endregion
 
 		/// <summary>
-		/// Shows a message only for the two HResults listed here. Any other GeneralException is
-		/// swallowed without a message. HResult is cast to uint and then to long so that the
-		/// comparison with the unsigned hex constants matches on its bit pattern.
+		/// Shows the access-level or not-allowed warning for the two HResults listed here, and the
+		/// unexpected-error message for any other GeneralException. HResult is cast to uint and
+		/// then to long so that the comparison with the unsigned hex constants matches on its bit
+		/// pattern.
 		/// </summary>
 		private void ShowGTPUMessageBox(GeneralException ge)
 		{
@@ -429,6 +430,10 @@ namespace DRAVEVIO.Robotics.Processes.PickMaster
 			else if (Convert.ToInt64((uint)ge.HResult) == 0xc004001d)
 			{
 				GTPUMessageBox.Show(this, null, _ResMan.GetString("OPTPM_IO_NOTALLOWED"), _ResMan.GetString("OPTPM_COMMON_APPERROR"), MessageBoxIcon.Warning, MessageBoxButtons.OK);
+			}
+			else
+			{
+				GTPUMessageBox.Show(this, null, _ResMan.GetString("OPTPM_COMMON_UNEXPERROR"), _ResMan.GetString("OPTPM_COMMON_APPERROR"), MessageBoxIcon.Error, MessageBoxButtons.OK);
 			}
 		}
 
@@ -945,6 +950,8 @@ namespace DRAVEVIO.Robotics.Processes.PickMaster
 							{
 								_pmSignal = _pmGripper.SignalCollection.Item(i);
 								_alvitemGripperSignal[k].Text = _pmSignal.Name;
+								_alvitemGripperSignal[k].ImageIndex = -1;
+								_alvitemGripperSignal[k].Tag = null;
 								_alvitemGripperSignal[k].SubItems.Add(string.Empty);
 								_alvitemGripperSignal[k].SubItems.Add(_pmSignal.Type);
 								switch (_pmSignal.Type)
@@ -990,12 +997,17 @@ namespace DRAVEVIO.Robotics.Processes.PickMaster
 						}
 
 						// If the group output is missing, all tool rows are disabled. Because the
-						// first row is then disabled, the check below skips Subscribe.
+						// first row is then disabled, the check below skips Subscribe. Otherwise
+						// the reused rows are enabled again.
 						foreach(ListViewItem alvitemSignal in _lviewSignals.Items)
 						{
 							if (_pmGripper.GroupOutputNotConfigured || _pmGripper.GroupOutputNotInRC)
 							{
 								alvitemSignal.Enabled = false;
+							}
+							else
+							{
+								alvitemSignal.Enabled = true;
 							}
 						}
 						break;
@@ -1251,33 +1263,33 @@ namespace DRAVEVIO.Robotics.Processes.PickMaster
 					// deactive, 2 is idle. Activators whose rows are not shown change no cell.
 					foreach(DictionaryEntry de in _pmGripper.Activators )
 					{
-						_pmActivator = (PmActivator)de.Value;
-						_pmActivator.SetActivatorState(barray);
-						if (_pmActivator.State == 0)
+						PmActivator pmactivator = (PmActivator)de.Value;
+						pmactivator.SetActivatorState(barray);
+						if (pmactivator.State == 0)
 						{
 							for(int k = 0; k<_lviewSignals.Items.Count; k++ )
 							{
-								if (_lviewSignals.Items[k].Text.Equals(_pmActivator.Name))
+								if (_lviewSignals.Items[k].Text.Equals(pmactivator.Name))
 								{
 									_lviewSignals.Items[k].SubItems[1].Text = _ResMan.GetString("OPTPM_IO_ACTIVE");
 								}
 							}
 						}
-						if (_pmActivator.State == 1)
+						if (pmactivator.State == 1)
 						{
 							for(int k = 0; k<_lviewSignals.Items.Count; k++ )
 							{
-								if (_lviewSignals.Items[k].Text.Equals(_pmActivator.Name))
+								if (_lviewSignals.Items[k].Text.Equals(pmactivator.Name))
 								{
 									_lviewSignals.Items[k].SubItems[1].Text = _ResMan.GetString("OPTPM_IO_DEACTIVE");
 								}
 							}
 						}
-						if (_pmActivator.State == 2)
+						if (pmactivator.State == 2)
 						{
 							for(int k = 0; k<_lviewSignals.Items.Count; k++ )
 							{
-								if (_lviewSignals.Items[k].Text.Equals(_pmActivator.Name))
+								if (_lviewSignals.Items[k].Text.Equals(pmactivator.Name))
 								{
 									_lviewSignals.Items[k].SubItems[1].Text = _ResMan.GetString("OPTPM_IO_IDLE");
 								}
@@ -1432,9 +1444,9 @@ namespace DRAVEVIO.Robotics.Processes.PickMaster
 		/// </summary>
 		protected override void Dispose(bool disposing)
 		{
-			// The active unit is unsubscribed before the controls are disposed, so that no
+			// The subscribed unit is unsubscribed before the controls are disposed, so that no
 			// SignalChanged event reaches a disposed form.
-			UnSubscribe(CurActiveUnit);
+			UnSubscribe(PrevActiveUnit);
 			if(!this.IsDisposed)
 			{
 				if( disposing )

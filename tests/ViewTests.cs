@@ -232,6 +232,7 @@ public class ViewTests : IDisposable
 		Assert.True(WaitFor(() => Row(Rows, 2)[1] == "12"));
 		Assert.Equal(12u, _controller.GetSignal("goSpeed").Value);
 		Assert.Empty(_view.MainPanel.Controls.OfType<PmIONumEditor>());
+		Assert.True(editor.IsDisposed);
 		Assert.Empty(Messages());
 	}
 
@@ -289,6 +290,12 @@ public class ViewTests : IDisposable
 		Assert.True(Rows.Items.Cast<ListViewItem>().All(i => !i.Enabled));
 		_controller.GetSignal("doFinger").Write(1);
 		Assert.False(WaitFor(() => Row(Rows, 0)[1] != "", 300));
+
+		// Back on a tool with its group output, the reused rows are enabled and watched again.
+		Field<ComboBox>("_cmbTool").SelectedIndex = 0;
+		Assert.True(Rows.Items.Cast<ListViewItem>().All(i => i.Enabled));
+		_controller.GetSignal("doBlow").Write(1);
+		Assert.True(WaitFor(() => Row(Rows, 0)[1] == "1"));
 		Assert.Empty(Messages());
 	}
 
@@ -321,6 +328,11 @@ public class ViewTests : IDisposable
 		SetFalse.PerformClick();
 		Assert.True(WaitFor(() => Row(Rows, 2)[1] == "Deactive"));
 		Assert.Equal(0u, _controller.GetSignal("goTool").Value);
+
+		// The change event of that write leaves Cup selected.
+		SetTrue.PerformClick();
+		Assert.True(WaitFor(() => Row(Rows, 2)[1] == "Active"));
+		Assert.Equal(1u, _controller.GetSignal("goTool").Value);
 		Assert.Empty(Messages());
 	}
 
