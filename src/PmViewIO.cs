@@ -3,7 +3,6 @@ using System.Drawing;
 using System.Windows.Forms;
 using System.Collections;
 using DRAVEVIO.Robotics;
-using ALT = DRAVEVIO.Robotics.Tps.Resources.TpsResourceManager;
 using GTPUMessageBox = DRAVEVIO.Robotics.Tps.Windows.Forms.GTPUMessageBox;
 using TpsFont = DRAVEVIO.Robotics.Tps.Windows.Forms.TpsFont;
 using ListView = DRAVEVIO.Robotics.Tps.Windows.Forms.ListView;
@@ -417,17 +416,16 @@ namespace DRAVEVIO.Robotics.Processes.PickMaster
 
 		/// <summary>
 		/// Shows the access-level or not-allowed warning for the two HResults listed here, and the
-		/// unexpected-error message for any other GeneralException. HResult is cast to uint and
-		/// then to long so that the comparison with the unsigned hex constants matches on its bit
-		/// pattern.
+		/// unexpected-error message for any other GeneralException. HResult is cast to uint so that
+		/// the comparison with the unsigned hex constants matches on its bit pattern.
 		/// </summary>
 		private void ShowGTPUMessageBox(GeneralException ge)
 		{
-			if (Convert.ToInt64((uint)ge.HResult) == 0xc0040024)
+			if ((uint)ge.HResult == 0xc0040024)
 			{
 				GTPUMessageBox.Show(this, null, _ResMan.GetString("OPTPM_IO_ACCLEV"), _ResMan.GetString("OPTPM_COMMON_APPERROR"), MessageBoxIcon.Warning, MessageBoxButtons.OK);
 			}
-			else if (Convert.ToInt64((uint)ge.HResult) == 0xc004001d)
+			else if ((uint)ge.HResult == 0xc004001d)
 			{
 				GTPUMessageBox.Show(this, null, _ResMan.GetString("OPTPM_IO_NOTALLOWED"), _ResMan.GetString("OPTPM_COMMON_APPERROR"), MessageBoxIcon.Warning, MessageBoxButtons.OK);
 			}
@@ -459,7 +457,7 @@ namespace DRAVEVIO.Robotics.Processes.PickMaster
 				{
 					// The zone and activator views later use the last configuration assigned here
 					// until Units_Click replaces it with the selected one.
-					_pmToolConfig = (PmToolConfig)_pmGripper.ToolConfigList[j];
+					_pmToolConfig = _pmGripper.ToolConfigList[j];
 					_alvitemToolConfigs[j].Text = _pmToolConfig.Name;
 					_alvitemToolConfigs[j].ImageIndex = 4;
 					_lviewUnits.Items.Add(_alvitemToolConfigs[j]);
@@ -1428,7 +1426,7 @@ namespace DRAVEVIO.Robotics.Processes.PickMaster
 			{
 				for(int j = 0; j < _pmGripper.ToolConfigList.Count; j++ )
 				{
-					_pmToolConfig = (PmToolConfig)_pmGripper.ToolConfigList[j];
+					_pmToolConfig = _pmGripper.ToolConfigList[j];
 					_alvitemToolConfigs[j].Text = _pmToolConfig.Name;
 					_alvitemToolConfigs[j].ImageIndex = 4;
 					_lviewUnits.Items.Add(_alvitemToolConfigs[j]);
