@@ -153,14 +153,14 @@ namespace DRAVEVIO.Robotics.Processes.PickMaster
 			_lviewSignals.Columns.Add(_columnHeaderValue);
 			_lviewSignals.Columns.Add(_columnHeaderType);
 			_lviewSignals.Location = SignalsWALocation;
-			_lviewSignals.Size = new Size(420, 325);
+			_lviewSignals.Size = SignalsWASize;
 			_lviewSignals.View = View.Details;
 			_columnHeaderName.Width = 200;
 			_columnHeaderValue.Width = 120;
 			_columnHeaderType.Width = 100;
 
 			_lviewUnits.Columns.Add(_columnHeaderUnits);
-			_lviewUnits.Size = new Size(220, 325);
+			_lviewUnits.Size = UnitsWASize;
 			_lviewUnits.Location = UnitsWALocation;
 			_lviewUnits.View = View.Details;
 			_columnHeaderUnits.Width = 220;
@@ -695,8 +695,8 @@ namespace DRAVEVIO.Robotics.Processes.PickMaster
 						{
 							_pmIONumEditor = new PmIONumEditor(_tbxGroupSignalvalue, _ResMan);
 						}
-						// The editor limits input to the selected signal's maximum. _pmSignal must
-						// already be set by Signals_Click.
+						// The editor shows the selected signal's maximum as its limit. _pmSignal
+						// must already be set by Signals_Click.
 						_pmIONumEditor.MaxValue = _pmSignal.MaxValue;
 						MainPanel.Controls.Add(_pmIONumEditor);
 						_pmIONumEditor.Location = new Point(_lviewSignals.Width, 0);
