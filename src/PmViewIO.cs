@@ -1234,22 +1234,22 @@ namespace DRAVEVIO.Robotics.Processes.PickMaster
 				{
 					PmGripper pmgripper = (PmGripper)sender;
 					
-					string strBarcodeValue = string.Empty;
+					string strBinaryValue = string.Empty;
 					// The group value is expanded into bits, least significant first, with the
 					// width taken from the binary length of the maximum value. For example, a
 					// maximum of 15 gives 4 bits, and a current value of 5 ("101") gives [true,
 					// false, true, false].
 					int maxbits = Convert.ToString((long)pmgripper.MaxValueOnGroupSignal, 2).Length;
-					strBarcodeValue = Convert.ToString((long)pmgripper.CurrentGroupSignalValue, 2);
+					strBinaryValue = Convert.ToString((long)pmgripper.CurrentGroupSignalValue, 2);
 					bool[] barray = new bool[maxbits];
 					for (int k = 0; k < maxbits; k++)
 						barray[k] = false;
 					
-					int i = strBarcodeValue.Length - 1;
+					int i = strBinaryValue.Length - 1;
 					int j = 0;
 					while (i >= 0)
 					{
-						if (strBarcodeValue[i] == '1')
+						if (strBinaryValue[i] == '1')
 							barray[j] = true;
 						else
 							barray[j] = false;
