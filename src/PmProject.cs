@@ -88,22 +88,22 @@ namespace DRAVEVIO.Robotics.Processes.PickMaster
 	/// </summary>
 	public class PmCollection<T> : IEnumerable where T : IPmNamed
 	{
-		private List<T> _alItems = new List<T>();
+		private List<T> _lstItems = new List<T>();
 
 		public int Count
 		{
-			get { return _alItems.Count; }
+			get { return _lstItems.Count; }
 		}
 
 		[System.Runtime.CompilerServices.IndexerName("Items")]
 		public T this[int index]
 		{
-			get { return _alItems[index]; }
+			get { return _lstItems[index]; }
 		}
 
 		public T Item(int index)
 		{
-			return _alItems[index];
+			return _lstItems[index];
 		}
 
 		/// <summary>
@@ -111,17 +111,17 @@ namespace DRAVEVIO.Robotics.Processes.PickMaster
 		/// </summary>
 		public T Item(string name)
 		{
-			return _alItems.Find(delegate(T item) { return item.Name == name; });
+			return _lstItems.Find(delegate(T item) { return item.Name == name; });
 		}
 
 		public void Add(T item)
 		{
-			_alItems.Add(item);
+			_lstItems.Add(item);
 		}
 
 		public IEnumerator GetEnumerator()
 		{
-			return _alItems.GetEnumerator();
+			return _lstItems.GetEnumerator();
 		}
 	}
 }

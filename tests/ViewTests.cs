@@ -134,7 +134,7 @@ public class ViewTests : IDisposable
 	}
 
 	[Fact]
-	public void J1_OpensWithCaptionAndViewMenu()
+	public void OpensWithCaptionAndViewMenu()
 	{
 		Open();
 		Assert.Equal("Test - Process signals", _view.Text);
@@ -157,7 +157,7 @@ public class ViewTests : IDisposable
 	}
 
 	[Fact]
-	public void J2_WorkAreaRowsFollowTheController()
+	public void WorkAreaRowsFollowTheController()
 	{
 		Open();
 		ViewMenu.MenuItems[0].PerformClick();
@@ -181,7 +181,7 @@ public class ViewTests : IDisposable
 	}
 
 	[Fact]
-	public void J3_DigitalOutputIsSetByTheMenu()
+	public void DigitalOutputIsSetByTheMenu()
 	{
 		Open();
 		ViewMenu.MenuItems[0].PerformClick();
@@ -223,7 +223,7 @@ public class ViewTests : IDisposable
 	}
 
 	[Fact]
-	public void J4_GroupOutputIsTypedOnTheKeypad()
+	public void GroupOutputIsTypedOnTheKeypad()
 	{
 		PmIONumEditor editor = OpenKeypad();
 		Assert.Contains("Max: 15", editor.Controls.OfType<DRAVEVIO.Robotics.Tps.Windows.Forms.GroupBox>().Single().Controls.Cast<Control>().Select(c => c.Text));
@@ -263,7 +263,7 @@ public class ViewTests : IDisposable
 	}
 
 	[Fact]
-	public void J5_ToolRowsShowSignalsZonesAndActivators()
+	public void ToolRowsShowSignalsZonesAndActivators()
 	{
 		Open();
 		ViewMenu.MenuItems[1].PerformClick();
@@ -300,7 +300,7 @@ public class ViewTests : IDisposable
 	}
 
 	[Fact]
-	public void J6_ActivatorsAndZonesAreCommanded()
+	public void ActivatorsAndZonesAreCommanded()
 	{
 		Open();
 		ViewMenu.MenuItems[1].PerformClick();
@@ -337,7 +337,7 @@ public class ViewTests : IDisposable
 	}
 
 	[Fact]
-	public void J7_EventSignalsOfARobotController()
+	public void EventSignalsOfARobotController()
 	{
 		Open();
 		ViewMenu.MenuItems[2].PerformClick();
@@ -351,7 +351,7 @@ public class ViewTests : IDisposable
 	}
 
 	[Fact]
-	public void J8_CloseEndsTheViewAndItsSubscriptions()
+	public void CloseEndsTheViewAndItsSubscriptions()
 	{
 		Open();
 		ViewMenu.MenuItems[0].PerformClick();
